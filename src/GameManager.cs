@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using System.IO;
 using UnityEngine.SceneManagement;
-using Michsky.UI.Wanderer;
 using UnityEngine.Events;
 
 /// <summary>

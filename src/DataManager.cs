@@ -15,7 +15,7 @@ using UnityEngine.Networking;
 /// </summary>
 public class DataManager : Singleton<DataManager>
 {
-    const string serverUrl = "https://share.studio.example/game/data";
+    [SerializeField] private string serverUrl = "https://share.studio.example/game/data";
     const string latestVersionRoute = "/latest-data-version.txt";
     const string dataRoute = "/game_data.json";
     const string syncSessionRoute = "/sync-session.php";

@@ -38,7 +38,7 @@ public class Host
         {
             output = "usage: show | click PATH | type PATH TEXT | choose PATH N | wait SECONDS | pattern PATH ID... | drag PATH DY | quit\n";
         }
-        Engine.Frame();
+        Engine.Run(Engine.Step);
         return output;
     }
 

@@ -6,7 +6,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
-        string persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "team-escape");
+        string persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-escape");
         string serverUrl = args.Length > 1 ? args[1] : "http://127.0.0.1:8080/game/data";
         Console.WriteLine("persistentDataPath: " + persistentDataPath);
         Host host = new Host(persistentDataPath, serverUrl);

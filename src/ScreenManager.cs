@@ -46,8 +46,9 @@ public class ScreenManager : MonoBehaviour
 
     public void ShowFirstScreen()
     {
-        // This is the first Screen in hierarchy order. An empty container throws here.
-        ShowScreen(screens[0]);
+        // The forced screen when one was shown, else the first Screen in hierarchy order. An empty
+        // container throws here.
+        ShowScreen(CurrentScreen ? CurrentScreen : screens[0]);
     }
 
     private void ShowForcedScreen()

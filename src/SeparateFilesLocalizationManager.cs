@@ -59,8 +59,7 @@ public class SeparateFilesLocalizationManager : Singleton<SeparateFilesLocalizat
 
         yield return LoadFileContents(filename);
 
-        // loadedJsonText is a shared field; after a failed read it still holds the last text, so
-        // this check is only reliable while it is empty.
+        // LoadFileContents empties loadedJsonText first, so it is empty after a failed read.
         if (string.IsNullOrEmpty(loadedJsonText))
         {
             // Stops the recursion when the default language file is itself missing.
@@ -96,6 +95,8 @@ public class SeparateFilesLocalizationManager : Singleton<SeparateFilesLocalizat
 
     IEnumerator LoadFileContents(string filePath)
     {
+        loadedJsonText = "";
+
         // On platforms where StreamingAssets is a URL, such as Android and WebGL, files must be
         // read through UnityWebRequest.
         if (filePath.Contains("://"))

@@ -205,6 +205,8 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
+        internal bool WaitsForOperation { get { return !done && waitingFor is AsyncOperation; } }
+
         internal void Resume()
         {
             if (done) return;

@@ -71,10 +71,11 @@ namespace UnityEngine
             destroyQueue.AddRange(roots.Where(r => r.scene == name));
         }
 
-        /// <summary>Runs frames for that span of engine time.</summary>
+        /// <summary>Runs frames for that span of engine time, and on while coroutines wait for a web request or a scene load.</summary>
         public static void Run(float seconds)
         {
             for (int i = 0, count = (int)Math.Ceiling(seconds / Step - 1e-4); i < count; i++) Frame();
+            for (int i = 0; i < 1000 && coroutines.Any(c => c.WaitsForOperation); i++) Frame();
         }
 
         public static void Frame()

@@ -88,7 +88,7 @@ public class ChallengeScreen : Screen
 
     private void OnChapterTextInvalidated(LocalizedText localizedText)
     {
-        localizedText.Text = localizedText.Text.Replace("{chapter_index}", data.Index.ToString());
+        localizedText.Text = localizedText.Text.Replace("{chapter_index}", (data.Index + 1).ToString());
     }
     
     private void OnTimerTextInvalidated(LocalizedText localizedText)

@@ -61,10 +61,10 @@ public sealed class Game : IDisposable
             "choose " + NewGame + "Language 1", "click " + NewGame + "Create", "click /ScreenManager/Screens/StartGame/Start", "wait 1.2");
     }
 
-    /// <summary>Opens a challenge on the map and draws its pattern.</summary>
+    /// <summary>Closes the map's popup, opens a challenge on the map and draws its pattern.</summary>
     public void OpenChallenge(string id, string pattern)
     {
-        Do("click " + Map + "Challenges/" + id, "wait 1.1", "pattern " + Map + "Details/Lock " + pattern, "wait 0.5");
+        Do("click /PopupManager/MapPopup(Clone)/Close", "wait 0.5", "click " + Map + "Challenges/" + id, "wait 1.1", "pattern " + Map + "Details/Lock " + pattern, "wait 0.5");
     }
 
     /// <summary>The example's play session up to the line that starts with the given text.</summary>

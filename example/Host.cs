@@ -34,9 +34,9 @@ public class Host
         {
             output = Execute(words[0], words.Skip(1).ToArray());
         }
-        catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+        catch (Exception e)
         {
-            output = "usage: show | click PATH | type PATH TEXT | choose PATH N | wait SECONDS | pattern PATH ID... | drag PATH DY | quit\n";
+            output = e.GetType().Name + ": " + e.Message + "\nusage: show | click PATH | type PATH TEXT | choose PATH N | wait SECONDS | pattern PATH ID... | drag PATH DY | quit\n";
         }
         Engine.Run(Engine.Step);
         return output;

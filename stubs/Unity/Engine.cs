@@ -82,7 +82,7 @@ namespace UnityEngine
         {
             frame++;
             time += Step;
-            MonoBehaviour[] behaviours = FindAll<MonoBehaviour>();
+            MonoBehaviour[] behaviours = Object.FindObjectsOfType<MonoBehaviour>();
             foreach (MonoBehaviour b in behaviours.Where(Live).Where(b => !b.started))
             {
                 b.started = true;
@@ -98,8 +98,6 @@ namespace UnityEngine
         }
 
         static bool Live(MonoBehaviour b) { return b && b.awoken && b.isActiveAndEnabled; }
-
-        static T[] FindAll<T>() { return roots.ToArray().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray(); }
 
         /// <summary>Calls the message of that name, whatever its access, and runs an IEnumerator result as a coroutine.</summary>
         public static void Send(MonoBehaviour behaviour, string message)

@@ -172,8 +172,8 @@ public class ChallengeScreen : Screen
     {
         while (this.IsPlaying)
         {
-            DateTime now = DateTime.Now;
-            // StartDate holds Unix seconds.
+            DateTime now = DateTime.UtcNow;
+            // StartDate holds Unix seconds, read as UTC clock time like now.
             DateTime startDate = Prilalia.Utils.DateFromTimestamp(data.StartDate);
             TimeSpan elapsedTime = now - startDate;
 

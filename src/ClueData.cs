@@ -18,11 +18,12 @@ public class ClueData
     private Button Button;
 
     /// <summary>
-    /// Must be called before StartTimer. Activate uses this button, and the clue stays locked until
-    /// the delay ends.
+    /// Must be called before StartTimer. Activate uses this button, and the clue stays locked and
+    /// unopened until the delay ends.
     /// </summary>
     public void Init(Button button)
     {
+        OpenedDate = 0;
         Button = button;
         Button.interactable = false;
         Button.onClick.AddListener(Open);

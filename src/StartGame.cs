@@ -8,7 +8,9 @@ public class StartGame : Screen
     {
         base.Show();
 
-        // Needs a current session. The {team_name} placeholder is replaced with the team name.
+        // Needs a current session. InvalidateText restores the localized base text first, so the
+        // {team_name} placeholder is there to be replaced with this team's name.
+        WelcomeText.InvalidateText();
         WelcomeText.Text = WelcomeText.Text.Replace("{team_name}", FindObjectOfType<GameManager>().CurrentSession.TeamData.Name);
     }
 

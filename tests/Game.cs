@@ -67,10 +67,10 @@ public sealed class Game : IDisposable
         Do("click /PopupManager/MapPopup(Clone)/Close", "wait 0.5", "click " + Map + "Challenges/" + id, "wait 1.1", "pattern " + Map + "Details/Lock " + pattern, "wait 0.5");
     }
 
-    /// <summary>The example's play session up to the line that starts with the given text.</summary>
-    public void PlayUntil(string line)
+    /// <summary>The example's play session up to the line that starts with the given text, each line changed by edit if given ("" skips it).</summary>
+    public void PlayUntil(string line, Func<string, string> edit = null)
     {
-        foreach (string command in File.ReadLines(Path.Combine(Repository, "example", "play.txt")).TakeWhile(l => !l.StartsWith(line)))
+        foreach (string command in File.ReadLines(Path.Combine(Repository, "example", "play.txt")).TakeWhile(l => !l.StartsWith(line)).Select(edit ?? (l => l)))
         {
             if (command != "" && !command.StartsWith("#")) Host.Do(command);
         }

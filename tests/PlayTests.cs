@@ -73,9 +73,12 @@ public class PlayTests
 
         game.Do("click " + Game.Map + "Help", "wait 0.5");
         Assert.Contains(Game.Map + "Tooltips/Tip1/Text: Each button", game.Show());
-        game.Do("click " + Game.Map + "Next", "wait 0.5");
+        game.Do("click " + Game.Map + "Tooltips/Tip1/Next", "wait 0.5");
         Assert.DoesNotContain("Tip1", game.Show());
         Assert.Contains(Game.Map + "Tooltips/Tip2/Text: Draw the challenge's pattern", game.Show());
+        game.Do("click " + Game.Map + "Tooltips/Tip2/Next", "wait 0.5");
+        Assert.Contains(Game.Map + "Tooltips/Tip3/Text", game.Show());
+        Assert.DoesNotContain("Tip3/Next", game.Show());
         game.Do("click " + Game.Map + "CloseTips", "wait 0.5");
         Assert.DoesNotContain("Tooltips", game.Show());
 
@@ -208,5 +211,23 @@ public class PlayTests
         game.Do("click /ScreenManager/Screens/Recap/Quit");
         Assert.Contains(Game.Index + "Title: Évasion en équipe", game.Show());
         Assert.Contains("Les Loups", File.ReadAllText(Directory.GetFiles(game.Received).Single()));
+    }
+
+    [Fact]
+    public void ASecondGameInTheSameRunWelcomesItsOwnTeamAndCountsOnlyItsOwnClues()
+    {
+        using Game game = new Game(cached: true);
+        const string Quit = "click /ScreenManager/Screens/Recap/Quit";
+        game.PlayUntil(Quit, l => l.Replace("Language 1", "Language 0"));
+        game.Do(Quit, "wait 0.5");
+
+        game.PlayUntil(Quit, l => l.Contains("Clue") ? "" : l.Replace("Language 1", "Language 0").Replace("Les Loups", "Les Ours"));
+
+        Assert.Equal("Bienvenue, équipe Les Ours !", UnityEngine.Object.FindObjectsOfType<LocalizedText>().First(t => t.LocalizationKey == "STARTGAME.WELCOME").Text);
+        string screen = game.Show();
+        Assert.Contains("/ScreenManager/Screens/Recap/Clues: 0", screen);
+        Assert.Equal(5, screen.Split('\n').Count(l => l.EndsWith("[image: StarOn]")));
+        SimpleSessionData session = Directory.GetFiles(Path.Combine(game.Persistent, "Sessions")).Select(f => JsonUtility.FromJson<SimpleSessionData>(File.ReadAllText(f))).Single(s => s.Team.Name == "Les Ours");
+        Assert.All(session.Challenges.SelectMany(c => c.Clues), c => Assert.Equal(0, c.OpenedDate));
     }
 }

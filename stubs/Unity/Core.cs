@@ -1,5 +1,5 @@
 // A stand-in for the Unity engine: objects, components, messages, coroutines and the frame loop.
-// It serves the game's scripts here, where the engine can't be had (see shared/engine.md).
+// It serves the game's scripts here, where the engine can't be had.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // A stand-in for the Unity engine: the world, the host-side calls (scenes, prefabs, frames, pointer
-// input) and the serialized-field copy that Instantiate makes (see shared/engine.md).
+// input) and the serialized-field copy that Instantiate makes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -238,7 +238,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Host-side pointer input, sent to the first object up from the target that handles it.</summary>
+        /// <summary>Host-side pointer input, sent to the first object up from the target that handles it, unless a CanvasGroup up from it blocks no raycasts.</summary>
         public static void Click(GameObject target) { Execute<IPointerClickHandler>(target, (h, e) => h.OnPointerClick(e)); }
         public static void PointerEnter(GameObject target) { Execute<IPointerEnterHandler>(target, (h, e) => h.OnPointerEnter(e)); }
         public static void PointerExit(GameObject target) { Execute<IPointerExitHandler>(target, (h, e) => h.OnPointerExit(e)); }
@@ -267,6 +267,7 @@ namespace UnityEngine
 
         static void Execute<T>(GameObject target, Action<T, PointerEventData> handle)
         {
+            for (Transform t = target.transform; t != null; t = t.parent) if (t.GetComponent<CanvasGroup>()?.blocksRaycasts == false) return;
             PointerEventData data = new PointerEventData { pointerEnter = target, position = Input.mousePosition };
             for (Transform t = target.transform; t != null; t = t.parent)
             {

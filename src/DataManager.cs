@@ -95,7 +95,8 @@ public class DataManager : Singleton<DataManager>
         {
             Debug.Log("App is already up to date.");
 
-            if (!discreet)
+            // No version was ever fetched when the check failed; that failure is already shown.
+            if (!discreet && onlineDataVersion >= 0)
             {
                 NotificationManager.Instance.AddNotification(LocalizationManager.Instance.GetTextForKey("DATA.NOTIFICATION_APP_IS_UP_TO_DATE.TEXT"));
             }
@@ -104,14 +105,14 @@ public class DataManager : Singleton<DataManager>
 
     IEnumerator GetLatestVersionNumber()
     {
-        UnityWebRequest www = UnityWebRequest.Get(serverUrl + latestVersionRoute);
+        using UnityWebRequest www = UnityWebRequest.Get(serverUrl + latestVersionRoute);
         yield return www.SendWebRequest();
 
         if (www.result != UnityWebRequest.Result.Success)
         {
             Debug.Log(www.error);
 
-            NotificationManager.Instance.AddNotification(LocalizationManager.Instance.GetTextForKey("DATA.NOTIFICATION_APP_IS_UP_TO_DATE.TEXT"));
+            NotificationManager.Instance.AddNotification(LocalizationManager.Instance.GetTextForKey("DATA.NOTIFICATION_UPDATE_FAIL.TEXT"));
         }
         else
         {
@@ -137,7 +138,7 @@ public class DataManager : Singleton<DataManager>
     {
         Debug.Log("DownloadData");
 
-        UnityWebRequest www = UnityWebRequest.Get(serverUrl + dataRoute);
+        using UnityWebRequest www = UnityWebRequest.Get(serverUrl + dataRoute);
         yield return www.SendWebRequest();
 
        if (www.result != UnityWebRequest.Result.Success)
@@ -262,7 +263,7 @@ public class DataManager : Singleton<DataManager>
                 // FullName is absolute, so Path.Combine returns it unchanged.
                 string sessionFilePath = Path.Combine(sessionsFolder, f.FullName);
 
-                UnityWebRequest www = UnityWebRequest.Put(serverUrl + syncSessionRoute, File.ReadAllText(sessionFilePath));
+                using UnityWebRequest www = UnityWebRequest.Put(serverUrl + syncSessionRoute, File.ReadAllText(sessionFilePath));
                 www.method = "POST";
                 www.SetRequestHeader("Content-Type", "application/json");
                 www.SetRequestHeader("Accept", "application/json");

@@ -15,7 +15,7 @@ public class EventManager : MonoBehaviour
     private EventManager() { }
 
     /// <summary>
-    /// Awake assigns only the lowercase field, so this property stays null.
+    /// The same manager as the lowercase field; Awake assigns both.
     /// </summary>
     public static EventManager Instance { get; private set; }
 
@@ -28,6 +28,7 @@ public class EventManager : MonoBehaviour
         }
 
         instance = this;
+        Instance = this;
 
     }
 
@@ -59,7 +60,12 @@ public class EventManager : MonoBehaviour
             data = new object();
         }
        
-        // Throws KeyNotFoundException if no listener ever registered for the name.
+        // A name that no listener ever registered for reaches no one.
+        if (!listeners.ContainsKey(eventName))
+        {
+            return;
+        }
+
         for (int i = 0; i < listeners[eventName].Count; i++)
         {
             listeners[eventName][i]?.Invoke(data);

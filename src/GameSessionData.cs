@@ -81,10 +81,15 @@ public class GameSessionData
 
     /// <summary>
     /// Example: 2 of 10 clues used gives 5 - round(0.2 * 5) = 4. Depends on ClueCount set by End;
-    /// with zero clues the division is 0/0.
+    /// with no clue counted the rating is 5.
     /// </summary>
     public int GetLevelRating()
     {
+        if (ClueCount == 0)
+        {
+            return 5;
+        }
+
         return 5 - Mathf.RoundToInt((float)UsedClueCount / (float)ClueCount * 5);
     }
 

@@ -33,9 +33,9 @@ public class LocalizationField : ISerializationCallbackReceiver
 
     public void OnAfterDeserialize()
     {
-        // Add throws if deserialization runs twice on the same instance, since keys already exist.
-        translations.Add("FR", fr);
-        translations.Add("EN", en);
+        // Set, not added, so a second deserialization of the same instance takes the new values.
+        translations["FR"] = fr;
+        translations["EN"] = en;
     }
 
     public void OnBeforeSerialize()

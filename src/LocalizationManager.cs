@@ -46,7 +46,6 @@ public class LocalizationManager : Singleton<LocalizationManager>
     {
         if (loadedLanguage != languageCode)
         {
-            loadedLanguage = languageCode;
             UpdateCurrentLocale(languageCode);
         }
     }
@@ -59,10 +58,10 @@ public class LocalizationManager : Singleton<LocalizationManager>
 
     void LoadLanguageData(string languageCode)
     {
-        // If the locale is missing, the previous dictionary stays active while CurrentLocale
-        // already names the new one.
+        // If the locale is missing, the previous dictionary and CurrentLocale stay.
         if(Singleton<DataManager>.Instance.Data.LocalizationDictionnary.TryGetValue(languageCode, out loadedData))
         {
+            loadedLanguage = languageCode;
             localizedDictionary = new Dictionary<string, string>(loadedData.items.Count);
 
             loadedData.items.ForEach((LocalizationDataItem item) =>

@@ -101,15 +101,16 @@ public class SeparateFilesLocalizationManager : Singleton<SeparateFilesLocalizat
         // read through UnityWebRequest.
         if (filePath.Contains("://"))
         {
-            UnityWebRequest www = UnityWebRequest.Get(filePath);
+            using UnityWebRequest www = UnityWebRequest.Get(filePath);
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError)
             {
                 Debug.Log(www.error);
             }
-
-            // Read even after an error, so an error body may be parsed as locale JSON.
-            loadedJsonText = www.downloadHandler.text;
+            else
+            {
+                loadedJsonText = www.downloadHandler.text;
+            }
         }
         else if (File.Exists(filePath))
         {

@@ -49,6 +49,8 @@ public class DataTests
         Assert.Equal(3, session.GetLevelRating());
         Assert.InRange(session.GetTotalElapsedTime(), TimeSpan.Zero, TimeSpan.FromSeconds(5));
         Assert.Equal("Les Loups", session.TeamData.Name);
+        // A stored session carries no clue count.
+        Assert.Equal(5, JsonUtility.FromJson<GameSessionData>(@"{""UsedClueCount"": 1}").GetLevelRating());
     }
 
     [Fact]

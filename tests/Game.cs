@@ -23,10 +23,7 @@ public sealed class Game : IDisposable
     {
         foreach (string file in Directory.GetFiles(Path.Combine(Repository, "data"))) File.Copy(file, Path.Combine(Data, Path.GetFileName(file)));
         if (cached) File.Copy(Path.Combine(Data, "game_data.json"), Path.Combine(Persistent, "game_data.json"));
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        Port = FreePort();
         if (serverUp) StartServer();
         if (start) Start();
     }
@@ -82,6 +79,15 @@ public sealed class Game : IDisposable
         Engine.Reset();
         Scenes.ForcedScreen = null;
         foreach (string folder in new[] { Persistent, Data, Received }) Directory.Delete(folder, true);
+    }
+
+    public static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     static string Folder()

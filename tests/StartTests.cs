@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -78,6 +81,8 @@ public class StartTests
     {
         using Game game = new Game();
 
+        Assert.Same(EventManager.instance, EventManager.Instance);
+        Game.Find<Index>().ValidateScreen();
         game.OpenSettings();
         Assert.Contains(Game.Settings + "Title: Réglages", game.Show());
         Assert.DoesNotContain(Game.Index, game.Show());
@@ -181,21 +186,43 @@ public class StartTests
         Assert.Contains(Game.Settings, game.Show());
     }
 
+    /// <summary>Also where StreamingAssets is a URL: a missing file is answered 404 with a body.</summary>
     [Fact]
     public void SeparateFilesLocalizationLoadsEachLocaleFileWithTheFrenchOneAsFallback()
     {
-        Engine.Reset();
-        Application.streamingAssetsPath = Path.Combine(Game.Repository, "StreamingAssets");
-        SeparateFilesLocalizationManager localization = new GameObject("Localization").AddComponent<SeparateFilesLocalizationManager>();
-        Engine.Run(0.1f);
+        string url = "http://127.0.0.1:" + Game.FreePort();
+        using HttpListener server = new HttpListener();
+        server.Prefixes.Add(url + "/");
+        server.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext context = server.GetContext();
+                string file = Path.Combine(Game.Repository, "StreamingAssets", context.Request.Url.AbsolutePath.TrimStart('/'));
+                context.Response.StatusCode = File.Exists(file) ? 200 : 404;
+                context.Response.OutputStream.Write(File.Exists(file) ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes("Not found"));
+                context.Response.Close();
+            }
+        });
 
-        Assert.True(localization.IsReady());
-        Assert.Equal("Jouer", localization.GetTextForKey("INDEX.PLAY"));
-        localization.SetCurrentLocale("EN");
-        Assert.Equal("Play", localization.GetTextForKey("INDEX.PLAY"));
-        localization.SetCurrentLocale("DE");
-        Assert.Equal("Jouer", localization.GetTextForKey("INDEX.PLAY"));
-        Assert.ThrowsAny<Exception>(() => localization.GetTextForKey("NO.SUCH.KEY"));
+        foreach (string streamingAssets in new[] { Path.Combine(Game.Repository, "StreamingAssets"), url })
+        {
+            Engine.Reset();
+            Application.streamingAssetsPath = streamingAssets;
+            SeparateFilesLocalizationManager localization = new GameObject("Localization").AddComponent<SeparateFilesLocalizationManager>();
+            Engine.Run(0.1f);
+
+            Assert.True(localization.IsReady());
+            Assert.Equal("Jouer", localization.GetTextForKey("INDEX.PLAY"));
+            localization.SetCurrentLocale("EN");
+            Engine.Run(0.1f);
+            Assert.Equal("Play", localization.GetTextForKey("INDEX.PLAY"));
+            localization.SetCurrentLocale("DE");
+            Engine.Run(0.1f);
+            Assert.Equal("Jouer", localization.GetTextForKey("INDEX.PLAY"));
+            Assert.ThrowsAny<Exception>(() => localization.GetTextForKey("NO.SUCH.KEY"));
+        }
         Engine.Reset();
     }
 }

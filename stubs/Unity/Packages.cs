@@ -31,7 +31,7 @@ namespace UnityEngine.Networking
     }
 
     /// <summary>A real HTTP request through HttpClient, carried out when it is sent.</summary>
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
@@ -50,6 +50,7 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) { return new UnityWebRequest { url = uri, method = "GET" }; }
         public static UnityWebRequest Put(string uri, string bodyData) { return new UnityWebRequest { url = uri, method = "PUT", body = bodyData }; }
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

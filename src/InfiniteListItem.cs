@@ -79,7 +79,7 @@ public class InfiniteListItem : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
     private void SetSurfaceMap()
     {
-        if (GetComponentInChildren<RawImage>().texture)
+        if (SurfaceMap)
         {
             GetComponentInChildren<RawImage>().texture = SurfaceMap;
         }

@@ -23,6 +23,10 @@ public class MultipleClickButton : Button
     /// </summary>
     public override void OnPointerClick(PointerEventData eventData)
     {
+        if (!IsActive() || !IsInteractable())
+        {
+            return;
+        }
         currentCount++;
         if (currentCount < ClickCount)
         {
@@ -36,8 +40,9 @@ public class MultipleClickButton : Button
         }
         else if (currentCount == ClickCount)
         {
-            // The count is not reset here; clicks after the target do nothing until the window
-            // runs out.
+            // The count is not reset here; clicks after the target do nothing until the window,
+            // started again here, runs out.
+            coroutine = StartCoroutine(CancelInterval());
             onClick.Invoke();
         }
     }

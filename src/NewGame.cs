@@ -50,8 +50,9 @@ public class NewGame : Screen
 
     private void ValidatePlayersCount(string playersCount)
     {
-        // One or more digits only: "0" and "12" pass, while "-1", "2 " and an empty string fail.
-        validations["playerscount"] = Regex.IsMatch(playersCount, "^\\d+$");
+        // One or more ASCII digits that fit an int: "0" and "12" pass, while "-1", "2 ", an empty
+        // string and "99999999999" fail.
+        validations["playerscount"] = Regex.IsMatch(playersCount, "^[0-9]+$") && int.TryParse(playersCount, out _);
         OnFormModified();
     }
 

@@ -29,6 +29,8 @@ public class Notification : MonoBehaviour
     /// </summary>
     private int positionInList;
 
+    private bool closing;
+
     /// <summary>
     /// Only this overload starts the lifetime timer; notifications created with a callback button
     /// stay until a button is pressed.
@@ -140,6 +142,12 @@ public class Notification : MonoBehaviour
     /// </summary>
     private void Close(bool hideAnimation = false)
     {
+        // Only the first close counts, so the notification is removed once.
+        if (closing)
+        {
+            return;
+        }
+        closing = true;
         if(hideAnimation){
             gameObject.GetComponent<RectTransform>().DOAnchorPosX(
                gameObject.GetComponent<RectTransform>().rect.width,

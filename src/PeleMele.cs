@@ -48,9 +48,7 @@ public class PeleMele : ChallengeResolve
 
     private void OnGoodItemChange(PeleMeleItem peleMeleItem)
     {
-        // Counts the item in the total first. CheckSuccess then runs twice for a good item, and
-        // the first run sees an outdated good count.
-        OnItemChange(peleMeleItem);
+        // Counts the good item first, so both CheckSuccess runs for a good item see current counts.
         if (peleMeleItem.Active)
         {
             SelectedGoodItemsCount++;
@@ -59,6 +57,7 @@ public class PeleMele : ChallengeResolve
         {
             SelectedGoodItemsCount--;
         }
+        OnItemChange(peleMeleItem);
         CheckSuccess();
     }
 

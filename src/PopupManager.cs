@@ -16,7 +16,11 @@ public class PopupManager : Singleton<PopupManager>
     // Start is called before the first frame update
     void Start()
     {
-        Hide();
+        // A popup queued before Start keeps the overlay shown.
+        if (Popups.Count == 0)
+        {
+            Hide();
+        }
     }
 
     public void AddPopup(string description)

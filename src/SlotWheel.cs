@@ -57,9 +57,8 @@ public class SlotWheel : MonoBehaviour
 
     public void Init()
     {
-        // Integer division: 360 / 7 gives 51, so the slots do not add up to a full turn unless
-        // SlotCount divides 360.
-        StepRotation = 360 / SlotCount;
+        // Float division, so the slots add up to a full turn: 360 / 7 gives 51.43.
+        StepRotation = 360f / SlotCount;
         SetSurfaceMap();
     }
 
@@ -74,7 +73,7 @@ public class SlotWheel : MonoBehaviour
 
     private void OnMouseDown()
     {
-        StepRotation = 360 / SlotCount;
+        StepRotation = 360f / SlotCount;
         UpdateValues();
         deltaRotation = 0;
         

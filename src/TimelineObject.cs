@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
@@ -34,9 +35,9 @@ public class TimelineObject : MonoBehaviour
 
     private void InitTimeline()
     {
-        // Every marker on the timeline's marker track is taken as a SignalEmitter, keyed by its
-        // name; two markers with one name make Add throw.
-        foreach (SignalEmitter markers in timeline.markerTrack.GetMarkers())
+        // The signal emitters on the timeline's marker track, if it has one, are keyed by name;
+        // two markers with one name make Add throw.
+        foreach (SignalEmitter markers in timeline.markerTrack?.GetMarkers().OfType<SignalEmitter>() ?? Enumerable.Empty<SignalEmitter>())
         {
             Signals.Add(markers.name, markers);
             SignalNames.Add(markers.name);

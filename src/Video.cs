@@ -31,11 +31,17 @@ public class Video : Screen
 
     private IEnumerator PlayVideo(UnityAction onVideoFinished)
     {
+        // A source that can't be read reports an error instead of being prepared, and then does
+        // not play.
+        bool failed = false;
+        VideoPlayer.ErrorEventHandler onError = (source, message) => failed = true;
+        videoPlayer.errorReceived += onError;
         videoPlayer.Prepare();
-        while (!videoPlayer.isPrepared)
+        while (!videoPlayer.isPrepared && !failed)
         {
             yield return null;
         }
+        videoPlayer.errorReceived -= onError;
 
         videoPlayer.Play();
 

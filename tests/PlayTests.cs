@@ -4,6 +4,7 @@ using System.Threading;
 using Prilalia.DesignPatterns;
 using UnityEngine;
 using UnityEngine.Playables;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -56,6 +57,32 @@ public class PlayTests
         game.Do("wait 1.2");
         Assert.Contains(Game.Map + "Title: La carte", game.Show());
         Assert.DoesNotContain("/ScreenManager/Screens/Video", game.Show());
+    }
+
+    [Fact]
+    public void AVideoThatCannotBeReadEndsAtOnce()
+    {
+        using Game game = new Game(cached: true);
+        Application.streamingAssetsPath = game.Data;
+
+        game.NewGameToMap();
+
+        Assert.Contains(Game.Map + "Title: The map", game.Show());
+    }
+
+    [Fact]
+    public void APopupQueuedBeforeThePopupManagerStartsIsShown()
+    {
+        using Game game = new Game(cached: true, start: false);
+        Application.persistentDataPath = game.Persistent;
+        Scenes.Register("http://127.0.0.1:" + game.Port + "/game/data");
+        SceneManager.LoadScene("Boot", LoadSceneMode.Single);
+        Singleton<PopupManager>.Instance.AddPopup("Bienvenue");
+        Engine.Run(1);
+
+        CanvasGroup overlay = Game.Find<PopupManager>().GetComponent<CanvasGroup>();
+        Assert.True(overlay.blocksRaycasts);
+        Assert.Equal(1f, overlay.alpha);
     }
 
     [Fact]
@@ -162,11 +189,15 @@ public class PlayTests
         game.NewGameToMap();
         game.OpenChallenge("pelemele", "0 3");
         PeleMele peleMele = Game.Find<PeleMele>();
+        int successes = 0;
+        peleMele.OnSuccess.AddListener(_ => successes++);
 
-        game.Do("click /Challenge/Puzzle/Lune", "click /Challenge/Puzzle/Etoile", "click /Challenge/Puzzle/Arbre", "click /Challenge/Puzzle/Comete");
+        game.Do("click /Challenge/Puzzle/Lune", "click /Challenge/Puzzle/Etoile", "click /Challenge/Puzzle/Arbre", "click /Challenge/Puzzle/Comete", "click /Challenge/Puzzle/Lune");
         Assert.False(peleMele.IsResolved());
-        game.Do("click /Challenge/Puzzle/Arbre");
+        Assert.Equal(0, successes);
+        game.Do("click /Challenge/Puzzle/Lune", "click /Challenge/Puzzle/Arbre");
         Assert.True(peleMele.IsResolved());
+        Assert.NotEqual(0, successes);
     }
 
     [Fact]

@@ -80,18 +80,24 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine.Video
 {
-    /// <summary>Plays nothing: prepared once a file is at url, then playing for PlaySeconds of engine time.</summary>
+    /// <summary>Plays nothing: prepared once a file is at url, then playing for PlaySeconds of engine time; no file is an error.</summary>
     public class VideoPlayer : Behaviour
     {
+        public delegate void ErrorEventHandler(VideoPlayer source, string message);
+        public event ErrorEventHandler errorReceived;
         public const float PlaySeconds = 1f;
         public string url;
         public bool isLooping;
         bool preparing;
         double playStart = -1;
 
-        public void Prepare() { preparing = true; }
+        public void Prepare()
+        {
+            preparing = true;
+            if (!File.Exists(url)) errorReceived?.Invoke(this, "Cannot read file " + url);
+        }
         public bool isPrepared { get { return preparing && File.Exists(url); } }
-        public void Play() { playStart = Engine.time; }
+        public void Play() { if (File.Exists(url)) playStart = Engine.time; }
         public bool isPlaying { get { return playStart >= 0 && (isLooping || Engine.time < playStart + PlaySeconds); } }
     }
 }

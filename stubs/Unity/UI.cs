@@ -89,7 +89,12 @@ namespace UnityEngine.UI
     public class RawImage : Graphic { public Texture texture; }
     public class Text : Graphic { public string text = ""; }
 
-    public class Selectable : MonoBehaviour { public bool interactable = true; }
+    public class Selectable : MonoBehaviour
+    {
+        public bool interactable = true;
+        public bool IsActive() { return isActiveAndEnabled; }
+        public bool IsInteractable() { return interactable; }
+    }
 
     public class Button : Selectable, IPointerClickHandler
     {

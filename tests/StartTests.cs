@@ -200,8 +200,9 @@ public class StartTests
             {
                 HttpListenerContext context = server.GetContext();
                 string file = Path.Combine(Game.Repository, "StreamingAssets", context.Request.Url.AbsolutePath.TrimStart('/'));
-                context.Response.StatusCode = File.Exists(file) ? 200 : 404;
-                context.Response.OutputStream.Write(File.Exists(file) ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes("Not found"));
+                bool found = File.Exists(file);
+                context.Response.StatusCode = found ? 200 : 404;
+                context.Response.OutputStream.Write(found ? File.ReadAllBytes(file) : Encoding.UTF8.GetBytes("Not found"));
                 context.Response.Close();
             }
         });

@@ -103,7 +103,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) onClick.Invoke();
+            if (IsActive() && IsInteractable()) onClick.Invoke();
         }
     }
 

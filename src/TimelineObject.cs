@@ -37,10 +37,10 @@ public class TimelineObject : MonoBehaviour
     {
         // The signal emitters on the timeline's marker track, if it has one, are keyed by name;
         // two markers with one name make Add throw.
-        foreach (SignalEmitter markers in timeline.markerTrack?.GetMarkers().OfType<SignalEmitter>() ?? Enumerable.Empty<SignalEmitter>())
+        foreach (SignalEmitter marker in timeline.markerTrack?.GetMarkers().OfType<SignalEmitter>() ?? Enumerable.Empty<SignalEmitter>())
         {
-            Signals.Add(markers.name, markers);
-            SignalNames.Add(markers.name);
+            Signals.Add(marker.name, marker);
+            SignalNames.Add(marker.name);
         }
         //Set manual tick to true
         director.timeUpdateMode = DirectorUpdateMode.Manual;
@@ -73,8 +73,6 @@ public class TimelineObject : MonoBehaviour
     /// </summary>
     protected void PlayUntilMarker(string markerName, UnityAction<string> onCompleteCallback = null)
     {
-        double time = director.time;
-
         if (Signals.TryGetValue(markerName, out SignalEmitter signal))
         {
             // Each call starts its own coroutine; two calls at once both write director.time every
@@ -134,7 +132,7 @@ public class TimelineObject : MonoBehaviour
         
         if (targetTime < director.time)
         {
-            oldTime = oldTime = director.time;
+            oldTime = director.time;
             // Plays backward when the marker lies before the current time; the step is clamped so
             // it never passes the target.
             while (dt > targetTime)
@@ -153,7 +151,7 @@ public class TimelineObject : MonoBehaviour
         }
         else
         {
-            oldTime = oldTime = director.time;
+            oldTime = director.time;
             while (dt < targetTime)
             {
                 dt = dt + Time.deltaTime;

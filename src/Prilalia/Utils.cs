@@ -39,21 +39,21 @@ namespace Prilalia
 
         public static Vector3 ProjectPointLine(Vector3 point, Vector3 lineStart, Vector3 lineEnd)
         {
-            Vector3 rhs = point - lineStart;
-            Vector3 vector2 = lineEnd - lineStart;
-            float magnitude = vector2.magnitude;
-            Vector3 lhs = vector2;
+            Vector3 relativePoint = point - lineStart;
+            Vector3 line = lineEnd - lineStart;
+            float length = line.magnitude;
+            Vector3 direction = line;
             // Guards division for a near-zero-length line, whose result then stays at lineStart.
-            if (magnitude > 1E-06f)
+            if (length > 1E-06f)
             {
-                lhs /= magnitude;
+                direction /= length;
             }
 
-            float num2 = Vector3.Dot(lhs, rhs);
+            float distanceAlong = Vector3.Dot(direction, relativePoint);
             // The clamp keeps the result on the segment. With start (0,0,0), end (2,0,0) and point
             // (5,1,0), the projection is (2,0,0) and the distance is √10 ≈ 3.16.
-            num2 = Mathf.Clamp(num2, 0f, magnitude);
-            return lineStart + (lhs * num2);
+            distanceAlong = Mathf.Clamp(distanceAlong, 0f, length);
+            return lineStart + (direction * distanceAlong);
         }
     }
 }

@@ -90,7 +90,7 @@ public class GameSessionData
             return 5;
         }
 
-        return 5 - Mathf.RoundToInt((float)UsedClueCount / (float)ClueCount * 5);
+        return 5 - Mathf.RoundToInt((float)UsedClueCount / ClueCount * 5);
     }
 
     public int GetScore()

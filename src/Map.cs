@@ -82,7 +82,7 @@ public class Map : Screen
     #region Tooltips
     public void OpenTooltips()
     {
-        TooltipContainer.gameObject.SetActive(true);
+        TooltipContainer.SetActive(true);
         // Always starts at the first tooltip, since CloseTooltips resets CurrentTooltipIndex to 0.
         ActivateTooltip(Tooltips[0], false);
     }

@@ -86,7 +86,7 @@ public class NewGame : Screen
         if (IsFormValid())
         {
             // The locale is the option text, "FR" or "EN".
-            string locale = this.LocaleDropdown.options[this.LocaleDropdown.value].text.ToString();
+            string locale = this.LocaleDropdown.options[this.LocaleDropdown.value].text;
             team = new Team(this.TeamNameInput.text, int.Parse(this.PlayersCountInput.text), locale);
             
             FindObjectOfType<GameManager>().InitNewGame(this.team);

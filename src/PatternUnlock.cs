@@ -209,7 +209,7 @@ public class PatternUnlock : MonoBehaviour
 
         foreach (GameObject line in lines)
         {
-            Destroy(line.gameObject);
+            Destroy(line);
         }
         
         lines.Clear();
@@ -312,7 +312,7 @@ public class PatternUnlock : MonoBehaviour
         }
         if (unLocking)
         {
-            Destroy(lines[lines.Count-1].gameObject);
+            Destroy(lines[lines.Count-1]);
             lines.RemoveAt(lines.Count-1);
             StartCoroutine(Release());
         }

@@ -9,17 +9,17 @@ public class Screen : TimelineObject
     #region Screen actions
     public virtual void ValidateScreen()
     {
-        EventManager.instance.DispatchEvent("ON_VALIDATE_SCREEN", null);
+        EventManager.instance.DispatchEvent(EventType.ON_VALIDATE_SCREEN, null);
     }
 
     public virtual void CancelScreen()
     {
-        EventManager.instance.DispatchEvent("ON_CANCEL_SCREEN", null);
+        EventManager.instance.DispatchEvent(EventType.ON_CANCEL_SCREEN, null);
     }
 
     public virtual void GotoScreen(Screen screen)
     {
-        EventManager.instance.DispatchEvent("ON_GOTO_SCREEN", screen);
+        EventManager.instance.DispatchEvent(EventType.ON_GOTO_SCREEN, screen);
     }
 
     public bool IsForced()

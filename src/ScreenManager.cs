@@ -13,7 +13,7 @@ public class ScreenManager : MonoBehaviour
     {
         InitAllScreens();
 
-        EventManager.instance.AddEventListener("ON_GOTO_SCREEN", OnGotoScreen);
+        EventManager.instance.AddEventListener(EventType.ON_GOTO_SCREEN, OnGotoScreen);
 
         HideScreens();
         ready = true;

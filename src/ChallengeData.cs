@@ -31,7 +31,7 @@ public class ChallengeData : ISerializationCallbackReceiver
     public void OnAfterDeserialize()
     {
         // Build the video path
-        _outroVideoPath = Path.Combine(Application.streamingAssetsPath, Constants.VideoFolder, Id + '.' + Constants.ChallengeIntroVideoExtension);
+        _outroVideoPath = Path.Combine(Application.streamingAssetsPath, Constants.VideoFolder, Id + '.' + Constants.ChallengeVideoExtension);
     }
 
     public void OnBeforeSerialize()

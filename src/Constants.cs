@@ -5,7 +5,7 @@ public static class Constants
 {
 
     public static string VideoFolder = "Videos";
-    public static string ChallengeIntroVideoExtension = "mp4";
+    public static string ChallengeVideoExtension = "mp4";
     /// <summary>
     /// Relative path under VideoFolder, built once at static initialisation.
     /// </summary>
